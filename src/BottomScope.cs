@@ -645,8 +645,8 @@ namespace Torrimex.Obdatra.Applications.Sounder
 			// The pen array is sized with the default 16-colour palette (18 slots), and SetColors
 			// fills indexes 1..17.
 			myPens = new Pen[GetPaletteSize() + 2];
-			// There is one colour index for each amplitude value from 0 to 254.
-			myColorIndexes = new int[(int)AMPLITUDE_MAX];
+			// There is one colour index for each amplitude value from 0 to 255.
+			myColorIndexes = new int[(int)AMPLITUDE_MAX + 1];
 			myPenDatum = new Pen(Color.Black, LINE_WIDTH);
 			myBmpYin = new Bitmap(this.Width, GetBackSurfaceHeight(), this.CreateGraphics());
 			myGrxYin = Graphics.FromImage(myBmpYin);
@@ -1063,25 +1063,24 @@ namespace Torrimex.Obdatra.Applications.Sounder
 		/// <param name="prAmplitudeNoise">Noise floor value in the ADC data set</param>
 		protected void DoAutoGain(int prAmplitudeMaxADC,int prAmplitudeNoise)
 		{
-			// When no bottom is shown (_depthValue equals NO_BOTTOM), auto gain does nothing at
-			// all. When a bottom is shown, the noise floor is raised by NOISE_FLOOR_FUDGE_FACTOR
-			// (3) before either auto mode uses it.
+			// When a bottom is shown (_depthValue differs from NO_BOTTOM), the noise floor is
+			// raised by NOISE_FLOOR_FUDGE_FACTOR (3) before either auto mode uses it.
 			int bottomFloor = prAmplitudeNoise; // Initialize to no bottom
 
 			if (_depthValue != NO_BOTTOM)
 			{
 				bottomFloor += NOISE_FLOOR_FUDGE_FACTOR;
+			}
 
-				// The IsAutoCruising and IsAutoFishing setters clear each other when set to true,
-				// so at most one of these calls normally runs.
-				if (IsAutoCruising) 
-				{
-					this.AutoGainCruising(prAmplitudeMaxADC, bottomFloor);
-				}
-				if (IsAutoFishing)
-				{
-					this.AutoGainFishing(bottomFloor);
-				}
+			// The IsAutoCruising and IsAutoFishing setters clear each other when set to true,
+			// so at most one of these calls normally runs.
+			if (IsAutoCruising) 
+			{
+				this.AutoGainCruising(prAmplitudeMaxADC, bottomFloor);
+			}
+			if (IsAutoFishing)
+			{
+				this.AutoGainFishing(bottomFloor);
 			}
 		}
 		#endregion DoAutoGain
@@ -1677,11 +1676,10 @@ namespace Torrimex.Obdatra.Applications.Sounder
 					_sounderPalette.GetColor(paletteValue);
 					
 					// Each colour covers GAIN_RANGE / paletteSize amplitude units: 3 with 16
-					// colours and 6 with 8 colours (where paletteValue runs 1, 3, ..., 15). The
-					// first colour also takes every amplitude from 0 up to its limit. At gain 10
-					// (min 103.5), colour 1 covers 0..105, and then each further colour covers 3
-					// units up to 151.
-					int upperLimit = (int)(myCalculatedGainMin + (GAIN_RANGE / paletteSize) * paletteValue);
+					// colours and 6 with 8 colours. The first colour also takes every amplitude
+					// from 0 up to its limit. At gain 10 (min 103.5), colour 1 covers 0..105, and
+					// then each further colour covers 3 units up to 151.
+					int upperLimit = (int)(myCalculatedGainMin + (GAIN_RANGE / paletteSize) * counter);
 
 					// Final amp value that color matches up to
 					int range =  upperLimit - myPreviousUpperLimit; 
@@ -1697,9 +1695,9 @@ namespace Torrimex.Obdatra.Applications.Sounder
 				// Fill the rest of the amplitudes with last color
 				paletteValue = this._is8Color ? ((paletteSize + 1) * 2) - 1 : paletteSize + 1;
 			
-				// myColorIndexes has 255 entries (indexes 0..254). The highest upperLimit is 255,
+				// myColorIndexes has 256 entries (indexes 0..255). The highest upperLimit is 255,
 				// reached at gain 0, so the loop above never writes past the array.
-				for (; cellCounter < BottomScope.AMPLITUDE_MAX; cellCounter++)
+				for (; cellCounter <= BottomScope.AMPLITUDE_MAX; cellCounter++)
 				{
 					myColorIndexes[cellCounter] = paletteValue;
 				}

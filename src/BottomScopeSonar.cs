@@ -358,6 +358,9 @@ namespace Torrimex.Obdatra.Applications.Sounder
                 drawingContext_.DrawLine( pen, start, end );
 
                 this.myPreviousPenIndex = myColorIndexes[ pingData_[ 0 ] ];
+                // threshold crossings are tracked within this ping only
+                myAboveThresholdOccured = false;
+                myBelowThresholdOccured = false;
 
                 for( int pixelY = 0; pixelY < heightToBackSurface; pixelY++ )
                 {
