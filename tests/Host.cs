@@ -1,0 +1,60 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Sounder.Tests
+{
+    /// <summary>
+    /// Joins a control to a shown form the way a host does, and reads its picture back.
+    /// </summary>
+    internal static class Host
+    {
+        public static Form Show(Control control, int width, int height)
+        {
+            Form form = new Form();
+            form.FormBorderStyle = FormBorderStyle.None;
+            form.StartPosition = FormStartPosition.Manual;
+            form.ClientSize = new Size(width, height);
+            control.Dock = DockStyle.Fill;
+            form.Controls.Add(control);
+            form.Show();
+            Application.DoEvents();
+            return form;
+        }
+
+        public static Bitmap Picture(Control control)
+        {
+            Bitmap bitmap = new Bitmap(control.Width, control.Height);
+            control.DrawToBitmap(bitmap, new Rectangle(0, 0, control.Width, control.Height));
+            return bitmap;
+        }
+
+        /// <summary>A ping of the given height whose amplitude at each row comes from amplitude.</summary>
+        public static byte[] Ping(int height, Func<int, int> amplitude)
+        {
+            byte[] ping = new byte[height];
+            for (int y = 0; y < height; y++)
+                ping[y] = (byte)amplitude(y);
+            return ping;
+        }
+
+        /// <summary>Processes window messages for the given time.</summary>
+        public static void Pump(int milliseconds)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+            while (DateTime.Now < end)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+        }
+
+        public static void SameColor(Color expected, Color actual)
+        {
+            Assert.Equal(expected.ToArgb(), actual.ToArgb());
+        }
+    }
+}
