@@ -1,3 +1,5 @@
+// The example host for the Sounder controls. Its SounderStandIn class stands in for the sounder
+// device: a timer that makes the pings.
 using System;
 using System.Collections;
 using System.Windows.Forms;

@@ -163,6 +163,7 @@ namespace Sounder.Tests
                 Assert.True(IsIcon(picture.GetPixel(200 - 21 - 10, 43)));
                 Assert.True(IsIcon(picture.GetPixel(200 - 21 - 10 + 21, 56)));
                 Assert.False(IsIcon(picture.GetPixel(200 - 21 - 11, 50)));
+                Host.SameColor(palette.GetBackgroundColor(), picture.GetPixel(100, 20));
                 Assert.Equal(new[] { 2 }, alarms);
                 Assert.Empty(exceptions);
             }
@@ -250,7 +251,7 @@ namespace Sounder.Tests
                             top = Math.Min(top, y);
                             bottom = Math.Max(bottom, y);
                         }
-                Assert.True(left > 0 && right < 298, left + ".." + right);
+                Assert.True(left > 0 && right < 298 && right - left > 100, left + ".." + right);
                 Assert.InRange(left - (298 - right), -6, 6);
                 Assert.InRange(top - (99 - bottom), -12, 12);
             }
