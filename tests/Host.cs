@@ -52,6 +52,23 @@ namespace Sounder.Tests
             }
         }
 
+        /// <summary>The runs of rows holding pixels of the colour from column left on: lines of text.</summary>
+        public static int TextLines(Bitmap picture, int left, Color color)
+        {
+            int lines = 0;
+            bool previous = false;
+            for (int y = 0; y < picture.Height; y++)
+            {
+                bool found = false;
+                for (int x = left; x < picture.Width && !found; x++)
+                    found = picture.GetPixel(x, y).ToArgb() == color.ToArgb();
+                if (found && !previous)
+                    lines++;
+                previous = found;
+            }
+            return lines;
+        }
+
         public static void SameColor(Color expected, Color actual)
         {
             Assert.Equal(expected.ToArgb(), actual.ToArgb());

@@ -18,23 +18,6 @@ namespace Sounder.Tests
             scale.SounderPalette = palette;
         }
 
-        /// <summary>The runs of rows holding number pixels right of the long ticks.</summary>
-        private static int NumberRows(Bitmap picture)
-        {
-            int runs = 0;
-            bool previous = false;
-            for (int y = 0; y < picture.Height; y++)
-            {
-                bool found = false;
-                for (int x = picture.Width / 2; x < picture.Width && !found; x++)
-                    found = picture.GetPixel(x, y).ToArgb() == Color.White.ToArgb();
-                if (found && !previous)
-                    runs++;
-                previous = found;
-            }
-            return runs;
-        }
-
         [Fact]
         public void DrawsTicksAndDepthNumbersForTheRangeAndItsShift()
         {
@@ -47,12 +30,12 @@ namespace Sounder.Tests
                 Host.SameColor(Color.Red, picture.GetPixel(2, 105));
                 Host.SameColor(Color.Black, picture.GetPixel(2, 103));
                 // 0 at the top, 1 to 9 on the ticks and 10 at the bottom
-                Assert.Equal(11, NumberRows(picture));
+                Assert.Equal(11, Host.TextLines(picture, 40, Color.White));
 
                 scale.RangeShiftCurrentUnits = 5;
                 Bitmap shifted = Host.Picture(scale);
                 Assert.NotEqual(picture.GetPixel(75, 250), shifted.GetPixel(75, 250));
-                Assert.Equal(11, NumberRows(shifted));
+                Assert.Equal(11, Host.TextLines(shifted, 40, Color.White));
             }
         }
 
@@ -89,14 +72,14 @@ namespace Sounder.Tests
             {
                 scale.RangeCurrentUnits = 10;
                 // 0, 2, 4, 6, 8 and 10
-                Assert.Equal(6, NumberRows(Host.Picture(scale)));
+                Assert.Equal(6, Host.TextLines(Host.Picture(scale), 40, Color.White));
 
                 // at 5 units or less, explicit mode shows them all
                 scale.IsModeExplicit = true;
                 scale.RangeCurrentUnits = 5;
-                Assert.Equal(6, NumberRows(Host.Picture(scale)));
+                Assert.Equal(6, Host.TextLines(Host.Picture(scale), 40, Color.White));
                 scale.RangeCurrentUnits = 4;
-                Assert.Equal(5, NumberRows(Host.Picture(scale)));
+                Assert.Equal(5, Host.TextLines(Host.Picture(scale), 40, Color.White));
             }
         }
 

@@ -268,32 +268,16 @@ namespace Sounder.Tests
                 Feed(50, 1, fish);
 
                 sonar.DrawNoDataIndication();
-                Assert.Equal(3, ChartreuseLines(Host.Picture(sonar)));
+                Assert.Equal(3, Host.TextLines(Host.Picture(sonar), 0, Color.Chartreuse));
                 Feed(50, 1);
                 Assert.Equal(0, CountPixels(Host.Picture(sonar), new Rectangle(0, 0, 200, 130), IsIcon));
 
                 sonar.IsModeNoData = true;
                 form.ClientSize = new Size(180, 130);
                 Application.DoEvents();
-                Assert.Equal(3, ChartreuseLines(Host.Picture(sonar)));
+                Assert.Equal(3, Host.TextLines(Host.Picture(sonar), 0, Color.Chartreuse));
                 Assert.Empty(exceptions);
             }
-        }
-
-        private static int ChartreuseLines(Bitmap picture)
-        {
-            int lines = 0;
-            bool previous = false;
-            for (int y = 0; y < picture.Height; y++)
-            {
-                bool found = false;
-                for (int x = 0; x < picture.Width && !found; x++)
-                    found = picture.GetPixel(x, y).ToArgb() == Color.Chartreuse.ToArgb();
-                if (found && !previous)
-                    lines++;
-                previous = found;
-            }
-            return lines;
         }
 
         [Fact]
