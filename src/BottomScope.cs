@@ -1778,11 +1778,9 @@ namespace Torrimex.Obdatra.Applications.Sounder
 		private void SetColors()
 		{
 			this.BackColor = _sounderPalette.TraceBackground;
-			// Initialize the pens
+			// Initialize the pens, all 17 in 8-colour mode too: the colour map fills with index 17
 
-			int paletteSize = this.GetPaletteSize();
-			
-			for (int counter = 1; counter <= paletteSize + 1; counter++)
+			for (int counter = 1; counter < myPens.Length; counter++)
 			{
 				myPens[counter] = new Pen(_sounderPalette.GetColor(counter), LINE_WIDTH);
 			}

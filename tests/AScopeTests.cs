@@ -84,6 +84,17 @@ namespace Sounder.Tests
                 scope.UpdateScope(Host.Ping(100, y => 230), 255, 20, 50, false);
                 Host.SameColor(palette.TraceColor8, Host.Picture(scope).GetPixel(60, 50));
             }
+
+            // a palette given in 8-colour mode has a pen for the colour above the scale too
+            BottomScopeA eight = new BottomScopeA();
+            eight.Is8Color = true;
+            eight.SounderPalette = palette;
+            eight.IsAutoFishing = false;
+            using (Host.Show(eight, 200, 100))
+            {
+                eight.UpdateScope(Host.Ping(100, y => 255), 255, 20, 50, false);
+                Host.SameColor(palette.TraceColor17, Host.Picture(eight).GetPixel(60, 50));
+            }
         }
     }
 }
