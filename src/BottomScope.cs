@@ -1685,9 +1685,9 @@ namespace Torrimex.Obdatra.Applications.Sounder
 					int range =  upperLimit - myPreviousUpperLimit; 
 					for (colorCounter = 0; colorCounter < range; colorCounter++)
 					{
-						// The map stores counter (1..paletteSize), not paletteValue. These are
-						// indexes into myPens and the palette.
-						myColorIndexes[cellCounter] = counter;
+						// The map stores paletteValue (1, 3, ..., 15 with 8 colours), the colours
+						// the colour bar shows. These are indexes into myPens and the palette.
+						myColorIndexes[cellCounter] = paletteValue;
 						cellCounter++;
 					}
 					myPreviousUpperLimit = upperLimit;

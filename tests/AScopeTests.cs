@@ -70,19 +70,20 @@ namespace Sounder.Tests
                 Host.SameColor(palette.TraceColor16, picture.GetPixel(60, 62));
                 Host.SameColor(palette.TraceColor17, picture.GetPixel(60, 87));
 
-                // 8 colours of 6 units each over the same 48 units: 150 is the 8th
+                // 8 colours of 6 units each over the same 48 units, in the odd palette
+                // entries: 130 is the 5th (colour 9), 150 the 8th (colour 15)
                 scope.Is8Color = true;
                 scope.UpdateScope(ping, 255, 20, 50, false);
                 picture = Host.Picture(scope);
                 Host.SameColor(palette.TraceColor1, picture.GetPixel(60, 12));
-                Host.SameColor(palette.TraceColor5, picture.GetPixel(60, 37));
-                Host.SameColor(palette.TraceColor8, picture.GetPixel(60, 62));
+                Host.SameColor(palette.TraceColor9, picture.GetPixel(60, 37));
+                Host.SameColor(palette.TraceColor15, picture.GetPixel(60, 62));
                 Host.SameColor(palette.TraceColor17, picture.GetPixel(60, 87));
 
                 // at gain 2 the 8 colours still fit the map: the 8th covers 228-233
                 scope.GainNoChangeEvent = 2;
                 scope.UpdateScope(Host.Ping(100, y => 230), 255, 20, 50, false);
-                Host.SameColor(palette.TraceColor8, Host.Picture(scope).GetPixel(60, 50));
+                Host.SameColor(palette.TraceColor15, Host.Picture(scope).GetPixel(60, 50));
             }
 
             // a palette given in 8-colour mode has a pen for the colour above the scale too

@@ -70,6 +70,30 @@ namespace Sounder.Tests
         }
 
         [Fact]
+        public void In8ColoursThePictureIsDrawnInTheColourBarsColours()
+        {
+            sonar.IsColorBarVisible = true;
+            sonar.Is8Color = true;
+            using (Host.Show(sonar, 200, 160))
+            {
+                for (int i = 0; i < 10; i++)
+                    sonar.UpdateScope(Host.Ping(160, y => 80 + y), new ArrayList(), 255, 20, 50, false);
+
+                Bitmap picture = Host.Picture(sonar);
+                HashSet<int> bar = new HashSet<int>(), column = new HashSet<int>();
+                for (int y = 0; y < 160; y++)
+                {
+                    bar.Add(picture.GetPixel(3, y).ToArgb());
+                    if (picture.GetPixel(199, y).ToArgb() != palette.GetBackgroundColor().ToArgb())
+                        column.Add(picture.GetPixel(199, y).ToArgb());
+                }
+                Assert.Equal(9, column.Count);
+                Assert.Equal(bar, column);
+                Assert.Empty(exceptions);
+            }
+        }
+
+        [Fact]
         public void OverlaysDrawWhenSwitchedOn()
         {
             using (Host.Show(sonar, 200, 160))
