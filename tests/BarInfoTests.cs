@@ -28,11 +28,8 @@ namespace Sounder.Tests
         private bool HasText(int left, int right)
         {
             Bitmap picture = Host.Picture(bar);
-            for (int x = left; x < right; x++)
-                for (int y = 0; y < picture.Height; y++)
-                    if (picture.GetPixel(x, y).ToArgb() != bar.BackColor.ToArgb())
-                        return true;
-            return false;
+            return Host.CountPixels(picture, new Rectangle(left, 0, right - left, picture.Height),
+                c => c.ToArgb() != bar.BackColor.ToArgb()) > 0;
         }
 
         [Fact]

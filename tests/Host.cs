@@ -52,6 +52,17 @@ namespace Sounder.Tests
             }
         }
 
+        /// <summary>The pixels in the area of the picture that match.</summary>
+        public static int CountPixels(Bitmap picture, Rectangle area, Func<Color, bool> match)
+        {
+            int count = 0;
+            for (int x = area.Left; x < area.Right; x++)
+                for (int y = area.Top; y < area.Bottom; y++)
+                    if (match(picture.GetPixel(x, y)))
+                        count++;
+            return count;
+        }
+
         /// <summary>The runs of rows holding pixels of the colour from column left on: lines of text.</summary>
         public static int TextLines(Bitmap picture, int left, Color color)
         {

@@ -33,16 +33,6 @@ namespace Sounder.Tests
                 sonar.UpdateScope(Host.Ping(sonar.Height, y => amplitude), fish ?? new ArrayList(), 200, 20, 50, false);
         }
 
-        private static int CountPixels(Bitmap picture, Rectangle area, Func<Color, bool> match)
-        {
-            int count = 0;
-            for (int x = area.Left; x < area.Right; x++)
-                for (int y = area.Top; y < area.Bottom; y++)
-                    if (match(picture.GetPixel(x, y)))
-                        count++;
-            return count;
-        }
-
         private static bool IsIcon(Color c)
         {
             return c.ToArgb() == ICON.ToArgb();
@@ -119,17 +109,17 @@ namespace Sounder.Tests
                 Bitmap picture = Host.Picture(sonar);
 
                 Func<Color, bool> text = c => c.ToArgb() == palette.TraceText.ToArgb();
-                Assert.Equal(0, CountPixels(plain, new Rectangle(0, 0, 200, 160), c => c != plain.GetPixel(100, 100)));
+                Assert.Equal(0, Host.CountPixels(plain, new Rectangle(0, 0, 200, 160), c => c != plain.GetPixel(100, 100)));
                 // range labels at the top right and its tick at a quarter of the height
-                Assert.True(CountPixels(picture, new Rectangle(150, 0, 40, 20), text) > 0);
+                Assert.True(Host.CountPixels(picture, new Rectangle(150, 0, 40, 20), text) > 0);
                 Host.SameColor(palette.TraceText, picture.GetPixel(185, 40));
                 // depth line: border, depth colour, border
                 Host.SameColor(palette.DepthBorder, picture.GetPixel(100, 20));
                 Host.SameColor(palette.Depth, picture.GetPixel(100, 21));
                 Host.SameColor(palette.DepthBorder, picture.GetPixel(100, 22));
                 // depth value at the bottom left, "Simulation" in the middle
-                Assert.True(CountPixels(picture, new Rectangle(0, 100, 80, 60), text) > 0);
-                Assert.True(CountPixels(picture, new Rectangle(50, 70, 100, 20), c => c.ToArgb() == Color.Beige.ToArgb()) > 0);
+                Assert.True(Host.CountPixels(picture, new Rectangle(0, 100, 80, 60), text) > 0);
+                Assert.True(Host.CountPixels(picture, new Rectangle(50, 70, 100, 20), c => c.ToArgb() == Color.Beige.ToArgb()) > 0);
                 // colour bar down the left edge, colour 17 at the top
                 Host.SameColor(palette.TraceColor17, picture.GetPixel(3, 2));
                 // the zoom band lightens the picture between its top and bottom
@@ -183,7 +173,7 @@ namespace Sounder.Tests
 
                 // the 22 x 14 icon of size 2 starts at Width - 21, centred on 500 / 1000 * Height
                 Bitmap picture = Host.Picture(sonar);
-                Assert.Equal(22 * 14, CountPixels(picture, new Rectangle(0, 0, 200, 100), IsIcon));
+                Assert.Equal(22 * 14, Host.CountPixels(picture, new Rectangle(0, 0, 200, 100), IsIcon));
                 Assert.True(IsIcon(picture.GetPixel(200 - 21 - 10, 43)));
                 Assert.True(IsIcon(picture.GetPixel(200 - 21 - 10 + 21, 56)));
                 Assert.False(IsIcon(picture.GetPixel(200 - 21 - 11, 50)));
@@ -214,7 +204,7 @@ namespace Sounder.Tests
                 Feed(50, 77 + 21);
                 Assert.True(IsIcon(Host.Picture(sonar).GetPixel(0, 50)));
                 Feed(50, 1);
-                Assert.Equal(0, CountPixels(Host.Picture(sonar), new Rectangle(0, 0, 100, 100), IsIcon));
+                Assert.Equal(0, Host.CountPixels(Host.Picture(sonar), new Rectangle(0, 0, 100, 100), IsIcon));
                 Assert.Empty(exceptions);
             }
         }
@@ -294,7 +284,7 @@ namespace Sounder.Tests
                 sonar.DrawNoDataIndication();
                 Assert.Equal(3, Host.TextLines(Host.Picture(sonar), 0, Color.Chartreuse));
                 Feed(50, 1);
-                Assert.Equal(0, CountPixels(Host.Picture(sonar), new Rectangle(0, 0, 200, 130), IsIcon));
+                Assert.Equal(0, Host.CountPixels(Host.Picture(sonar), new Rectangle(0, 0, 200, 130), IsIcon));
 
                 sonar.IsModeNoData = true;
                 form.ClientSize = new Size(180, 130);
