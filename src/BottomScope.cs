@@ -521,7 +521,7 @@ namespace Torrimex.Obdatra.Applications.Sounder
 		/// <summary>Get/set the threshold value.</summary>
 		public int Threshold
 		{
-			get { return (int)(_threshold * 100); }
+			get { return (int)Math.Round(_threshold * 100); }
 			set  
 			{ 
 				// Setting Threshold stores the value as a fraction (value / 100) and recomputes
@@ -648,10 +648,12 @@ namespace Torrimex.Obdatra.Applications.Sounder
 			// There is one colour index for each amplitude value from 0 to 255.
 			myColorIndexes = new int[(int)AMPLITUDE_MAX + 1];
 			myPenDatum = new Pen(Color.Black, LINE_WIDTH);
-			myBmpYin = new Bitmap(this.Width, GetBackSurfaceHeight(), this.CreateGraphics());
+			Graphics screen = this.CreateGraphics();
+			myBmpYin = new Bitmap(this.Width, GetBackSurfaceHeight(), screen);
 			myGrxYin = Graphics.FromImage(myBmpYin);
-			myBmpPreVisible = new Bitmap(this.Width, this.Height, this.CreateGraphics());
+			myBmpPreVisible = new Bitmap(this.Width, this.Height, screen);
 			myGrxPreVisible = Graphics.FromImage(myBmpPreVisible);
+			screen.Dispose();
 			BuildBitBltObjects();
 		}
 
@@ -929,6 +931,9 @@ namespace Torrimex.Obdatra.Applications.Sounder
 				pointEnd.Y = locationY ;
 				drawingContext.DrawLine(pen, pointStart, pointEnd);
 			}
+			elementFont.Dispose();
+			brush.Dispose();
+			pen.Dispose();
 		}
 		#endregion DrawRange
 
@@ -943,6 +948,8 @@ namespace Torrimex.Obdatra.Applications.Sounder
 			{
 				Brush brush = new SolidBrush(_sounderPalette.DepthMoving);
 				Graphics mygr = this.CreateGraphics();
+				Bitmap bmp = null;
+				Graphics grx = null;
 				lock(this)
 				{
 					try
@@ -950,8 +957,8 @@ namespace Torrimex.Obdatra.Applications.Sounder
 						// Draws the moving line over a copy of the pre-visible surface. The stored
 						// surface is left unchanged, so the line can be redrawn at each new
 						// position.
-						Bitmap bmp = new Bitmap(this.Width, this.Height, this.CreateGraphics());
-						Graphics grx = Graphics.FromImage(bmp);
+						bmp = new Bitmap(this.Width, this.Height, mygr);
+						grx = Graphics.FromImage(bmp);
 						DoBitBlt(myGrxGdiPreVisible, grx, 0);
 						grx.FillRectangle(brush, 0, locationY,this.Width,DEPTH_LINE_WIDTH);
 						mygr.DrawImage(bmp, 0, 0);
@@ -969,6 +976,14 @@ namespace Torrimex.Obdatra.Applications.Sounder
 						strMessage += "\nBottomScope:DrawDepthLineMouse";
 						Exception e = new Exception(strMessage);
 						this.OnExceptionMessage(e);
+					}
+					finally
+					{
+						// the brush, and after a failure what the drawing above left undisposed
+						if (grx != null) grx.Dispose();
+						if (bmp != null) bmp.Dispose();
+						if (mygr != null) mygr.Dispose();
+						brush.Dispose();
 					}
 				}
 			}
@@ -990,12 +1005,27 @@ namespace Torrimex.Obdatra.Applications.Sounder
 					{
 						myGrxPreVisible.Dispose();
 					}
+					if (myBmpYin != null)
+					{
+						myBmpYin.Dispose();
+					}
+					if (myBmpPreVisible != null)
+					{
+						myBmpPreVisible.Dispose();
+					}
+					// The memory DCs and their GDI bitmaps go as in BuildBitBltObjects.
 					if (myGrxGdiYin != null)
 					{
+						Win32Support.SelectObject(myGdiMemDCYin, myOldGdiMemDCYin);
+						Win32Support.DeleteDC(myGdiMemDCYin);
+						Win32Support.DeleteObject(myDCBmpYin);
 						myGrxGdiYin.Dispose();
 					}
 					if (myGrxGdiPreVisible != null)
 					{
+						Win32Support.SelectObject(myGdiMemDCPreVisible, myOldGdiMemDCPreVisible);
+						Win32Support.DeleteDC(myGdiMemDCPreVisible);
+						Win32Support.DeleteObject(myDCBmpPreVisible);
 						myGrxGdiPreVisible.Dispose();
 					}
 
@@ -1125,11 +1155,13 @@ namespace Torrimex.Obdatra.Applications.Sounder
 							this.myGrxPreVisible.Dispose();
 						}
 						
-						myBmpYin = new Bitmap(this.Width, GetBackSurfaceHeight(), this.CreateGraphics());
+						Graphics screen = this.CreateGraphics();
+						myBmpYin = new Bitmap(this.Width, GetBackSurfaceHeight(), screen);
 						myGrxYin = Graphics.FromImage(myBmpYin);
 					
-						myBmpPreVisible = new Bitmap(this.Width, this.Height, this.CreateGraphics());
+						myBmpPreVisible = new Bitmap(this.Width, this.Height, screen);
 						myGrxPreVisible = Graphics.FromImage(myBmpPreVisible);
+						screen.Dispose();
                     
 						myGrxYin.FillRectangle(eraseColor, 0, 0, this.Width, GetBackSurfaceHeight());
 						myGrxPreVisible.FillRectangle(eraseColor, 0, 0, this.Width, this.Height);
@@ -1147,6 +1179,7 @@ namespace Torrimex.Obdatra.Applications.Sounder
 							this.Invalidate();
 						}
 					}
+					eraseColor.Dispose();
 				}
 			}
 			catch (Exception exceptionResize)
@@ -1189,6 +1222,9 @@ namespace Torrimex.Obdatra.Applications.Sounder
             
 			Brush brush = new SolidBrush(Color.Beige);
 			drawingContext.DrawString(simulationString, elementFont, brush, drawingPoint, stringFormat);
+			stringFormat.Dispose();
+			elementFont.Dispose();
+			brush.Dispose();
 		}
 		#endregion DrawSimulation
 
@@ -1214,6 +1250,7 @@ namespace Torrimex.Obdatra.Applications.Sounder
 			pointStart.Y = _depthLineY + 2;
 			pointEnd.Y = _depthLineY + 2;
 			drawingContext.DrawLine(pen, pointStart, pointEnd);
+			pen.Dispose();
 		}
 		#endregion DrawDepthLinePing
 
@@ -1265,6 +1302,8 @@ namespace Torrimex.Obdatra.Applications.Sounder
 			//If the strind is larger than the control, get a smaller font
 			if (depthTextSize.Width + DEPTH_VALUE_CLEARANCE > this.Width && depthFontSize == DEPTH_FONT_SIZE_LARGE) 
 			{
+				depthFont.Dispose();
+				unitsFont.Dispose();
 				depthFont = new Font(DEPTH_FONT, DEPTH_FONT_SIZE_SMALL, FontStyle.Bold);
 				unitsFont = new Font(DEPTH_FONT, UNITS_FONT_SIZE_SMALL, FontStyle.Bold);
 				depthTextSize = prDrawingContext.MeasureString(_depthValue, depthFont);
@@ -1283,10 +1322,12 @@ namespace Torrimex.Obdatra.Applications.Sounder
 				backgroundBrush = new SolidBrush(Color.FromArgb(TRANSLUCENCE_DEPTH,_sounderPalette.TraceText));
 			
 				// Draw the depth;
+				depthTextBrush.Dispose();
 				depthTextBrush = new SolidBrush(_sounderPalette.TraceBackground);
 				int heightBackground = ((int)depthTextSize.Height + (int)unitsTextSize.Height -DEPTH_VALUE_CLEARANCE);
 
 				extGraphics.FillRoundRectangle(backgroundBrush, locationX, locationY, depthTextSize.Width, heightBackground, RECTANGLE_RADIUS);
+				backgroundBrush.Dispose();
 			}
 			locationX = DEPTH_VALUE_CLEARANCE*2;
 			locationY = ((int)this.Height - (int)unitsTextSize.Height - DEPTH_VALUE_CLEARANCE - metricCorrection);
@@ -1296,6 +1337,10 @@ namespace Torrimex.Obdatra.Applications.Sounder
 			locationY = ((int)this.Height - (int)depthTextSize.Height - (int)unitsTextSize.Height);
 			prDrawingContext.DrawString(_depthValue, depthFont, 
 				depthTextBrush, locationX, locationY);
+			depthFont.Dispose();
+			unitsFont.Dispose();
+			depthTextBrush.Dispose();
+			fontFamily.Dispose();
 		}
 		#endregion DrawDepthValue
 
@@ -1363,9 +1408,9 @@ namespace Torrimex.Obdatra.Applications.Sounder
 		{
 			if (myMovingDepthLine) 
 			{
-				// e.Y comes straight from the mouse-up event and is not clamped, so it can lie
-				// outside 0..Height when the button is released outside the control.
-				OnDepthNew(e.Y);
+				// Released outside the control, where moves leave the line alone, the new depth
+				// is where the line was last drawn.
+				OnDepthNew((e.Y >= 0 && e.Y < this.Height) ? e.Y : _depthLineY);
 			}
 			
 			myMovingDepthLine = false;
@@ -1537,7 +1582,7 @@ namespace Torrimex.Obdatra.Applications.Sounder
 				{
 					// Steps by 0.01 up to at most 0.75, which matches THRESHOLD_MAX. Rounding to
 					// two places keeps the value on whole hundredths, so the Threshold property
-					// (threshold * 100, truncated) reports the step that was just taken.
+					// (threshold * 100, rounded) reports the step that was just taken.
 					if (_threshold <= 0.74)
 					{
 						_threshold = Math.Round((_threshold + THRESHOLD_UNIT_OF_CHANGE), 2);
@@ -1547,7 +1592,7 @@ namespace Torrimex.Obdatra.Applications.Sounder
 				// Noise well below the threshold limit: lower the threshold
 				else if ((this.Threshold > 0) &&  (prAmplitudeNoise < gainMinThresholdLimit - 1) && (_threshold > 0))
 				{
-					_threshold -= THRESHOLD_UNIT_OF_CHANGE;
+					_threshold = Math.Round((_threshold - THRESHOLD_UNIT_OF_CHANGE), 2);
 					RaiseThresholdChanged(this.Threshold);
 				}
 					

@@ -128,6 +128,7 @@ namespace Torrimex.Obdatra.Applications.Sounder
                     SolidBrush brush = new SolidBrush(
                         _sounderPalette.GetBackgroundColor());
                     drawingContext.FillRectangle(brush, 0, 0, this.Width, this.Height);
+                    brush.Dispose();
 
                     // draw ping
                     for (int height = 0; height < this.Height; height++)
@@ -262,6 +263,7 @@ namespace Torrimex.Obdatra.Applications.Sounder
 
                 drawingContext.FillRectangle(brushUpToZeroZone, locationX, locationY, width, height); 
             }
+            brushUpToZeroZone.Dispose();
         }
 
         private void DrawLineVertical(Graphics drawingContext,
@@ -272,6 +274,7 @@ namespace Torrimex.Obdatra.Applications.Sounder
 
             Pen pen = new Pen(color, VERTICAL_LINE_WIDTH);
             drawingContext.DrawLine(pen, pointStart, pointEnd);
+            pen.Dispose();
         }
         #endregion
 

@@ -356,6 +356,7 @@ namespace Torrimex.Obdatra.Applications.Sounder
                 Point end = new Point( locationX_, heightToBackSurface );
 
                 drawingContext_.DrawLine( pen, start, end );
+                pen.Dispose();
 
                 this.myPreviousPenIndex = myColorIndexes[ pingData_[ 0 ] ];
                 // threshold crossings are tracked within this ping only
@@ -492,6 +493,7 @@ namespace Torrimex.Obdatra.Applications.Sounder
 
             for ( int s = 44; s >= 10; s-- )
             {
+                tempFont.Dispose();
                 tempFont = new Font( DEPTH_FONT, s, FontStyle.Bold );
                 stringSize = prGrahpicsContext.MeasureString( prMessage, tempFont );
 
@@ -502,6 +504,8 @@ namespace Torrimex.Obdatra.Applications.Sounder
              int locX = (Width/2) - ((int)stringSize.Width/2);
              int locY = (Height/2) - ((int)stringSize.Height/2);
             prGrahpicsContext.DrawString( prMessage, tempFont, whiteBrush, locX, locY );
+            tempFont.Dispose();
+            whiteBrush.Dispose();
         }
 
         /// <summary>
@@ -512,6 +516,7 @@ namespace Torrimex.Obdatra.Applications.Sounder
         {
             Brush brush = new SolidBrush(Color.FromArgb(99,_sounderPalette.TraceText));
             prDrawingContext.FillRectangle(brush, 0, ZoomTopY, this.Width, ZoomBottomY - ZoomTopY );
+            brush.Dispose();
         }
 
         /// <summary>
@@ -647,7 +652,7 @@ namespace Torrimex.Obdatra.Applications.Sounder
                     {                       
                         dep = (f.Depth - _offsetZoom);
 
-                        dep /= _rangeZoom/2;
+                        dep /= _rangeZoom;
                         dep *= Height;
 
                         yCoordinate = (int)dep;
@@ -732,6 +737,7 @@ namespace Torrimex.Obdatra.Applications.Sounder
                     start.Y = pixelY;
                     end.Y = pixelY;
                 }
+                pen.Dispose();
             }   
         }
 

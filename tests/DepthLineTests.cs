@@ -60,6 +60,13 @@ namespace Sounder.Tests
                     graphics.CopyFromScreen(sonar.PointToScreen(Point.Empty), Point.Empty, screen.Size);
                 Host.SameColor(palette.DepthMoving, screen.GetPixel(50, 31));
                 Host.SameColor(palette.GetBackgroundColor(), screen.GetPixel(50, 35));
+
+                // released below the control, the new depth is where the line was last drawn
+                Mouse("OnMouseDown", 70);
+                Mouse("OnMouseMove", 80);
+                Mouse("OnMouseMove", 130);
+                Mouse("OnMouseUp", 130);
+                Assert.Equal(new[] { 70, 80 }, released);
             }
         }
 

@@ -67,6 +67,11 @@ namespace Sounder.Tests
 
                 Assert.Equal(new[] { 14, 0, 14 }, gains);
                 Assert.Equal(new[] { 1, 2, 1, 0 }, thresholds);
+
+                // a step down from 30 reports 29
+                scope.Threshold = 30;
+                Feed(255, 100);
+                Assert.Equal(29, scope.Threshold);
             }
         }
 

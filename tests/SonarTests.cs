@@ -179,6 +179,15 @@ namespace Sounder.Tests
                 Assert.False(IsIcon(picture.GetPixel(200 - 21 - 11, 50)));
                 Host.SameColor(palette.GetBackgroundColor(), picture.GetPixel(100, 20));
                 Assert.Equal(new[] { 2 }, alarms);
+
+                // in zoom view the fish in the middle of the zoom range 300-700 is centred
+                sonar.IsZoomView = true;
+                sonar.OffsetZoom = 300;
+                sonar.RangeZoom = 400;
+                Feed(50, 1);
+                picture = Host.Picture(sonar);
+                Assert.Equal(22 * 14, Host.CountPixels(picture, new Rectangle(0, 0, 200, 100), IsIcon));
+                Assert.True(IsIcon(picture.GetPixel(200 - 21 - 11, 43)));
                 Assert.Empty(exceptions);
             }
         }
