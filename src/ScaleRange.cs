@@ -108,8 +108,10 @@ namespace Torrimex.Obdatra.Applications.Sounder
             InitializeComponent();
 
             // prepare draw 'back buffer'
+            Graphics screen = this.CreateGraphics();
             myBmpPreVisible = new Bitmap(this.Width, this.Height,
-                                         this.CreateGraphics());
+                                         screen);
+            screen.Dispose();
             myGrx = Graphics.FromImage(myBmpPreVisible);
         }
         protected override void Dispose(bool disposing)
@@ -124,6 +126,11 @@ namespace Torrimex.Obdatra.Applications.Sounder
                 if (myGrx != null)
                 {
                     myGrx.Dispose();
+                }
+
+                if (myBmpPreVisible != null)
+                {
+                    myBmpPreVisible.Dispose();
                 }
             }
             base.Dispose(disposing);
@@ -164,6 +171,7 @@ namespace Torrimex.Obdatra.Applications.Sounder
                 // clear background
                 brush = new SolidBrush(this.BackColor);
                 myGrx.FillRectangle(brush, 0, 0, this.Width, this.Height);
+                brush.Dispose();
 
                 font = new Font(
                     "Microsoft Sans Serif", RANGE_FONT_SIZE,
@@ -195,8 +203,8 @@ namespace Torrimex.Obdatra.Applications.Sounder
                     isSmall = false;
 
                 // Picks the short tick count and the unit step between long ticks from the range.
-                // For 50 units: 25 short ticks and a long tick every 4 units. Above 4000 no branch
-                // matches and the previous values stay in use.
+                // For 50 units: 25 short ticks and a long tick every 4 units; above 1000 units, a
+                // long tick every 200.
                 if (_isModeExplicit)
                 {
                     if (currentUnits <= 5)
@@ -237,7 +245,7 @@ namespace Torrimex.Obdatra.Applications.Sounder
                         _numberOfLines = currentUnits / 10;
                         _rangeDivisor = 50;
                     }
-                    else if (currentUnits > 1000 && currentUnits <= 4000)
+                    else if (currentUnits > 1000)
                     {
                         _numberOfLines = currentUnits / 100;
                         _rangeDivisor = 200;
@@ -380,6 +388,11 @@ namespace Torrimex.Obdatra.Applications.Sounder
                         _rangeShiftCurrentUnits).ToString(), font, brush,
                         xPoint, yPoint);
 
+                font.Dispose();
+                brush.Dispose();
+                penLine.Dispose();
+                stringFormat.Dispose();
+
                 this.Invalidate();
             }
             }
@@ -401,16 +414,19 @@ namespace Torrimex.Obdatra.Applications.Sounder
         {
             try
             {
-                base.OnResize(e);
+                base.OnLayout(e);
                 if (this.Height > 0 && this.Width > 0)
                 {
                     // prepare tube: draw 'back buffer'
                     if (myGrx != null) myGrx.Dispose();
+                    if (myBmpPreVisible != null) myBmpPreVisible.Dispose();
 
                     // The buffer is rebuilt at the new size on every layout with a non-zero size,
                     // then redrawn.
+                    Graphics screen = this.CreateGraphics();
                     myBmpPreVisible = new Bitmap(this.Width, this.Height, 
-                        this.CreateGraphics());
+                        screen);
+                    screen.Dispose();
                 myGrx = Graphics.FromImage(myBmpPreVisible);
 
                 DrawScale();

@@ -153,8 +153,10 @@ namespace Torrimex.Obdatra.Applications.Sounder
 
             // First buffer at the construction size. OnLayout replaces it whenever the control is
             // laid out with a real size.
+            Graphics screen = this.CreateGraphics();
             myBmpPreVisible = new Bitmap(this.Width, this.Height,
-                                         this.CreateGraphics());
+                                         screen);
+            screen.Dispose();
             myGrx = Graphics.FromImage(myBmpPreVisible);
 
             myGrx.TextRenderingHint = System.Drawing.Text.TextRenderingHint.ClearTypeGridFit;
@@ -202,6 +204,24 @@ namespace Torrimex.Obdatra.Applications.Sounder
                     myGrx.Dispose();
                     myGrx = null;
                 }
+
+                if (myBmpPreVisible != null)
+                {
+                    myBmpPreVisible.Dispose();
+                    myBmpPreVisible = null;
+                }
+
+                if (myBrush != null)
+                {
+                    myBrush.Dispose();
+                    myBrush = null;
+                }
+
+                if (myStringFormat != null)
+                {
+                    myStringFormat.Dispose();
+                    myStringFormat = null;
+                }
             }
             base.Dispose(disposing);
         }
@@ -243,9 +263,12 @@ namespace Torrimex.Obdatra.Applications.Sounder
                         // The old Graphics is released inside the lock, so DrawInfo never draws
                         // into a disposed Graphics.
                         if (myGrx != null) myGrx.Dispose();
+                        if (myBmpPreVisible != null) myBmpPreVisible.Dispose();
 
+                        Graphics screen = this.CreateGraphics();
                         myBmpPreVisible = new Bitmap(this.Width, this.Height,
-                            this.CreateGraphics());
+                            screen);
+                        screen.Dispose();
                         myGrx = Graphics.FromImage(myBmpPreVisible);
                     }
                     // DrawInfo takes the lock itself.
@@ -318,6 +341,7 @@ namespace Torrimex.Obdatra.Applications.Sounder
 
                         myGrx.FillRectangle(brush, x + VERTICAL_LINE_WIDTH, 0,
                             this.Width - x, this.Height);
+                        brush.Dispose();
 
                         x += VERTICAL_LINE_WIDTH;
 
@@ -355,6 +379,7 @@ namespace Torrimex.Obdatra.Applications.Sounder
 
             Pen pen = new Pen(Color.White, VERTICAL_LINE_WIDTH);
             drawingContext.DrawLine(pen, pointStart, pointEnd);
+            pen.Dispose();
         }
 
         #endregion

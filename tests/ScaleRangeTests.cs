@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Threading;
 using Torrimex.Obdatra.Applications.Sounder;
 using Xunit;
 
@@ -62,6 +63,23 @@ namespace Sounder.Tests
                 picture = Host.Picture(scale);
                 Host.SameColor(Color.Yellow, picture.GetPixel(2, 50));
                 Host.SameColor(Color.Red, picture.GetPixel(2, 60));
+            }
+
+            // explicit, 5000 units in the first draw: a long tick every 200 units (20 px)
+            SounderPalette palette = new SounderPalette();
+            ScaleRange large = new ScaleRange();
+            large.IsModeExplicit = true;
+            large.RangeCurrentUnits = 5000;
+            using (Host.Show(large, 80, 500))
+            {
+                Thread draw = new Thread(() => large.SounderPalette = palette);
+                draw.Start();
+                bool drawn = draw.Join(10000);
+                if (!drawn)
+                    draw.Abort();
+                Assert.True(drawn, "the scale never finished drawing");
+                Assert.Equal(200, large.RangeDivisor);
+                Host.SameColor(palette.RangeLineLong, Host.Picture(large).GetPixel(2, 20));
             }
         }
 
