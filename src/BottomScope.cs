@@ -962,12 +962,6 @@ namespace Torrimex.Obdatra.Applications.Sounder
 						DoBitBlt(myGrxGdiPreVisible, grx, 0);
 						grx.FillRectangle(brush, 0, locationY,this.Width,DEPTH_LINE_WIDTH);
 						mygr.DrawImage(bmp, 0, 0);
-						bmp.Dispose();
-						grx.Dispose();
-						mygr.Dispose();
-						bmp = null;
-						grx = null;
-						mygr = null;
 						this.Invalidate();
 					}
 					catch(Exception exp)
@@ -979,10 +973,10 @@ namespace Torrimex.Obdatra.Applications.Sounder
 					}
 					finally
 					{
-						// the brush, and after a failure what the drawing above left undisposed
+						// null only when making them failed
 						if (grx != null) grx.Dispose();
 						if (bmp != null) bmp.Dispose();
-						if (mygr != null) mygr.Dispose();
+						mygr.Dispose();
 						brush.Dispose();
 					}
 				}
