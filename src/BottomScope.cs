@@ -1229,7 +1229,7 @@ namespace Torrimex.Obdatra.Applications.Sounder
 		/// <param name="drawingContext">Is automatically given by this.CreateGraphics() method.</param>
 		protected void DrawDepthLinePing(Graphics drawingContext)
 		{
-			Pen pen = new Pen(_sounderPalette.DepthBorder, 1);
+			Pen pen = new Pen(_sounderPalette.DepthBorder, LINE_WIDTH);
 			Point pointStart = new Point(0, _depthLineY);
 			Point pointEnd = new Point(this.Width, _depthLineY);
 			drawingContext.DrawLine(pen, pointStart, pointEnd);
@@ -1536,13 +1536,13 @@ namespace Torrimex.Obdatra.Applications.Sounder
 			// the strongest echo stays below the top colour. For a max ADC of 100 that is gain 14
 			// (255 - 10.35 * 14 = 110.1). When no step exceeds the value, for example at exactly
 			// 255, maxGain stays 0.
-			if(prAmplitudeMaxADC > 255)
+			if(prAmplitudeMaxADC > AMPLITUDE_MAX)
 			{
 				maxGain = 0;
 			}
 			else
 			{
-				for(int counter = 20; counter >= 0; counter-- )
+				for(int counter = (int)USER_GAIN_MAX; counter >= 0; counter-- )
 				{
 					if( myGainMaxSteps[counter] > prAmplitudeMaxADC )
 					{
@@ -1771,7 +1771,7 @@ namespace Torrimex.Obdatra.Applications.Sounder
 			if( prAmplitudeNoise < myGainMinSteps[0] )
 			{
 				// remember the scale is being used in reverse order
-				for( int counter = 20; counter >= 0; counter-- )
+				for( int counter = (int)USER_GAIN_MAX; counter >= 0; counter-- )
 				{
 					// myGainMinSteps[20] is 0 and the noise here is below 207, so a non-negative
 					// noise value always matches before the loop ends.

@@ -348,7 +348,7 @@ namespace Torrimex.Obdatra.Applications.Sounder
                 int colorInADC = 0;
                 int colorIndex = 0;
 
-                Pen pen = new Pen( _sounderPalette.GetBackgroundColor(), 1 );
+                Pen pen = new Pen( _sounderPalette.GetBackgroundColor(), LINE_WIDTH );
 
                 int heightToBackSurface = GetBackSurfaceHeight();
 
@@ -487,11 +487,11 @@ namespace Torrimex.Obdatra.Applications.Sounder
             // decrease font size until string fits the window width
             SizeF stringSize = new SizeF( 0.0f, 0.0f );
 
-            Color transColor = Color.FromArgb( 150, _sounderPalette.TraceText );
+            Color transColor = Color.FromArgb( TRANSLUCENCE_DEPTH, _sounderPalette.TraceText );
             Brush whiteBrush = new SolidBrush( transColor );
-            Font tempFont = new Font( DEPTH_FONT, 44, FontStyle.Bold );
+            Font tempFont = new Font( DEPTH_FONT, DEPTH_FONT_SIZE_LARGE, FontStyle.Bold );
 
-            for ( int s = 44; s >= 10; s-- )
+            for ( int s = DEPTH_FONT_SIZE_LARGE; s >= 10; s-- )
             {
                 tempFont.Dispose();
                 tempFont = new Font( DEPTH_FONT, s, FontStyle.Bold );
@@ -514,7 +514,7 @@ namespace Torrimex.Obdatra.Applications.Sounder
         /// <param name="prDrawingContext">Context to draw on</param>
         protected void DrawZoomArea( Graphics prDrawingContext )
         {
-            Brush brush = new SolidBrush(Color.FromArgb(99,_sounderPalette.TraceText));
+            Brush brush = new SolidBrush(Color.FromArgb(TRANSLUCENCE_ZOOM,_sounderPalette.TraceText));
             prDrawingContext.FillRectangle(brush, 0, ZoomTopY, this.Width, ZoomBottomY - ZoomTopY );
             brush.Dispose();
         }
@@ -566,9 +566,9 @@ namespace Torrimex.Obdatra.Applications.Sounder
                     BottomScope.FishSonar f = (BottomScope.FishSonar)myFishVisible[index];
 
                     // if still partially off screen
-                    if ( f.LocationX - -1 + f.WidthPixel > 0 )
+                    if ( f.LocationX - SCROLL_STEP_SIZE + f.WidthPixel > 0 )
                     {
-                        f.LocationX += -1;
+                        f.LocationX += SCROLL_STEP_SIZE;
                     }
                     else
                     {
@@ -712,7 +712,7 @@ namespace Torrimex.Obdatra.Applications.Sounder
             int pixelY = 0;
 
             Point start = new Point(0, pixelY);
-            Point end = new Point(7, pixelY);
+            Point end = new Point(COLOR_BAR_WIDTH, pixelY);
 
             int paletteSize = GetPaletteSize();
             int hPix = Height / (paletteSize + 1);
@@ -749,7 +749,7 @@ namespace Torrimex.Obdatra.Applications.Sounder
             // Invalidate (control will then render to itself on WM_Paint)
 
             // backbuffer should be scrolled to correct amount (-1 pixels here)
-            DoBitBlt(myGrxGdiYin, myGrxGdiPreVisible, -1);
+            DoBitBlt(myGrxGdiYin, myGrxGdiPreVisible, SCROLL_STEP_SIZE);
 
             return myGrxGdiPreVisible;
 

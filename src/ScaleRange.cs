@@ -188,7 +188,7 @@ namespace Torrimex.Obdatra.Applications.Sounder
 
                 // With xPointForNumber 36: (int)(1 + 35 * 0.7) = 25.
                 shortLineHeight = (int)(LINE_LEFT_X +
-                ((xPointForNumber - 1) * SHORT_TO_LONG_RATIO));
+                ((xPointForNumber - LINE_LEFT_X) * SHORT_TO_LONG_RATIO));
 
                 pointStart = new Point();
                 pointEnd = new Point();
