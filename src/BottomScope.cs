@@ -925,8 +925,7 @@ namespace Torrimex.Obdatra.Applications.Sounder
 			
 			foreach(double element in RANGE_SCALE)
 			{
-				double elementDouble = (double)element;
-				locationY = (int)(this.Height * elementDouble);
+				locationY = (int)(this.Height * element);
 				pointStart.Y = locationY ;
 				pointEnd.Y = locationY ;
 				drawingContext.DrawLine(pen, pointStart, pointEnd);
@@ -1206,8 +1205,8 @@ namespace Torrimex.Obdatra.Applications.Sounder
 		{
 			string	simulationString = "Simulation";
 			PointF drawingPoint =
-				new PointF((float)(this.Width / 2),
-				(float)(this.Height / 2));
+				new PointF(this.Width / 2,
+				this.Height / 2);
 			StringFormat stringFormat = new StringFormat();
 			stringFormat.Alignment = StringAlignment.Center;
 			stringFormat.LineAlignment = StringAlignment.Center;
@@ -1310,7 +1309,7 @@ namespace Torrimex.Obdatra.Applications.Sounder
 			{
 				ExtendedGraphics extGraphics = new ExtendedGraphics(prDrawingContext);
 				locationX = DEPTH_VALUE_CLEARANCE;
-				locationY = ((int)this.Height - (int)depthTextSize.Height - (int)unitsTextSize.Height);
+				locationY = (this.Height - (int)depthTextSize.Height - (int)unitsTextSize.Height);
 
 				// Show the brush a bit of transparency behind the numbers.
 				backgroundBrush = new SolidBrush(Color.FromArgb(TRANSLUCENCE_DEPTH,_sounderPalette.TraceText));
@@ -1324,11 +1323,11 @@ namespace Torrimex.Obdatra.Applications.Sounder
 				backgroundBrush.Dispose();
 			}
 			locationX = DEPTH_VALUE_CLEARANCE*2;
-			locationY = ((int)this.Height - (int)unitsTextSize.Height - DEPTH_VALUE_CLEARANCE - metricCorrection);
+			locationY = (this.Height - (int)unitsTextSize.Height - DEPTH_VALUE_CLEARANCE - metricCorrection);
 			prDrawingContext.DrawString(_depthUnits, unitsFont, 
 				depthTextBrush, locationX, locationY);
 			locationX = DEPTH_VALUE_CLEARANCE;
-			locationY = ((int)this.Height - (int)depthTextSize.Height - (int)unitsTextSize.Height);
+			locationY = (this.Height - (int)depthTextSize.Height - (int)unitsTextSize.Height);
 			prDrawingContext.DrawString(_depthValue, depthFont, 
 				depthTextBrush, locationX, locationY);
 			depthFont.Dispose();
@@ -1392,7 +1391,7 @@ namespace Torrimex.Obdatra.Applications.Sounder
 		{
 			if (_showDepthLine && (!_isZoomView))
 			{
-				myMovingDepthLine = (HitTest(e.Y) ? true : false);
+				myMovingDepthLine = HitTest(e.Y);
 			}
 		}
 		#endregion OnMouseDown
@@ -1651,11 +1650,10 @@ namespace Torrimex.Obdatra.Applications.Sounder
 		{
 			int locationX = 8;
 			int locationY = 8;
-			string string1 = _messageNoData;
 			char[] delimiters = {' '};
 			// Each word of the message is drawn on its own line, with the line height taken from
 			// the first word.
-			string[] strings = string1.Split(delimiters);
+			string[] strings = _messageNoData.Split(delimiters);
 
 			SetSurfacesToBackgroundColor();
 			Graphics graphics = myGrxGdiPreVisible;

@@ -135,7 +135,7 @@ namespace Torrimex.Obdatra.Applications.Sounder
                     {
                         // Amplitudes are bytes, so myColorIndexes must hold an entry for every
                         // value from the threshold up to 255.
-                        int ampl = (int)pingData[height];
+                        int ampl = pingData[height];
 
                         // check threshold and define color
                         Pen pen;

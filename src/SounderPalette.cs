@@ -580,9 +580,7 @@ namespace Torrimex.Obdatra.Applications.Sounder
         /// <returns>The color specified for the user</returns>
         public Color GetColor(int color)
         {
-            int temp = color;
-
-            switch (temp)
+            switch (color)
             {
                 case 1: returnColor = color1;
                     break;
