@@ -5,7 +5,7 @@ using System.Windows.Forms;
 namespace Torrimex.Obdatra.Applications.Sounder
 {
     /// <summary>
-    /// usrScopeA bottom Sounder display user control
+    /// A-scope bottom Sounder display user control
     /// </summary>
     public class BottomScopeA : BottomScope
     {
@@ -160,7 +160,7 @@ namespace Torrimex.Obdatra.Applications.Sounder
                         drawingContext.DrawLine(pen, pointStart, pointEnd);
                     }
 
-                    //аdvanced display-line Gain, line threshold
+                    //advanced display-line Gain, line threshold
 
                     if (_isAdvancedDisplay)
                     {

@@ -200,8 +200,8 @@ namespace Torrimex.Obdatra.Applications.Sounder
 
                         DoAutoGain( prAmplitudeMaxADC, prAmplitudeNoise );
 
-                        // Draw current ping on the XIN hdc
-                        // Copy the XIN hdc to the pre-visible
+                        // Draw current ping on the Yin hdc
+                        // Copy the Yin hdc to the pre-visible
                         // Do any overlays on pre-visible
                         // Copy to the visible hdc
                         // Invalidate (control will then render to itself on WM_Paint)
@@ -334,7 +334,7 @@ namespace Torrimex.Obdatra.Applications.Sounder
 		#region private member functions
 
         /// <summary>
-        /// Draw a single sounader ping
+        /// Draw a single sounder ping
         /// </summary>
         /// <param name="drawingContext_">Graphics context to draw on</param>
         /// <param name="pingData_">Ping data - assume no surface ping info included in this</param>
@@ -435,7 +435,7 @@ namespace Torrimex.Obdatra.Applications.Sounder
                 OnExceptionMessage( ex );
             }
 
-        }// end DrawImage
+        }// end DrawPing
 
 
         #region reactive functions
@@ -480,22 +480,22 @@ namespace Torrimex.Obdatra.Applications.Sounder
         /// <summary>
         /// Displays text depending on which scope was paused
         /// </summary>
-        /// <param name="prGrahpicsContext">Context to display to</param>
+        /// <param name="prGraphicsContext">Context to display to</param>
         /// <param name="prMessage">Message to display</param>
-        protected void AnnunciatePaused( Graphics prGrahpicsContext, string prMessage )
+        protected void AnnunciatePaused( Graphics prGraphicsContext, string prMessage )
         {
             // decrease font size until string fits the window width
             SizeF stringSize = new SizeF( 0.0f, 0.0f );
 
             Color transColor = Color.FromArgb( TRANSLUCENCE_DEPTH, _sounderPalette.TraceText );
-            Brush whiteBrush = new SolidBrush( transColor );
+            Brush textBrush = new SolidBrush( transColor );
             Font tempFont = new Font( DEPTH_FONT, DEPTH_FONT_SIZE_LARGE, FontStyle.Bold );
 
             for ( int s = DEPTH_FONT_SIZE_LARGE; s >= 10; s-- )
             {
                 tempFont.Dispose();
                 tempFont = new Font( DEPTH_FONT, s, FontStyle.Bold );
-                stringSize = prGrahpicsContext.MeasureString( prMessage, tempFont );
+                stringSize = prGraphicsContext.MeasureString( prMessage, tempFont );
 
                 if ( stringSize.Width < Width )
                     break;
@@ -503,9 +503,9 @@ namespace Torrimex.Obdatra.Applications.Sounder
 
              int locX = (Width/2) - ((int)stringSize.Width/2);
              int locY = (Height/2) - ((int)stringSize.Height/2);
-            prGrahpicsContext.DrawString( prMessage, tempFont, whiteBrush, locX, locY );
+            prGraphicsContext.DrawString( prMessage, tempFont, textBrush, locX, locY );
             tempFont.Dispose();
-            whiteBrush.Dispose();
+            textBrush.Dispose();
         }
 
         /// <summary>
@@ -743,7 +743,7 @@ namespace Torrimex.Obdatra.Applications.Sounder
 
 		private Graphics GetCurrentDrawingContext()
         {
-            // Copy the XIN hdc to the pre-visible
+            // Copy the Yin hdc to the pre-visible
             // Do any overlays on pre-visible
             // Copy to the visible hdc
             // Invalidate (control will then render to itself on WM_Paint)

@@ -331,8 +331,8 @@ namespace Torrimex.Obdatra.Applications.Sounder
                 StringFormat stringFormat = new StringFormat();
                 stringFormat.LineAlignment = StringAlignment.Center;
 
-                // how much to shift the printed numbers
-                double currentUnitsPlusRangeDivisor =
+                // the number of long lines below the top one
+                double numberOfLongLines =
                     currentUnits / _rangeDivisor;
 
                 // on a small display, keep the values from overlapping
@@ -340,19 +340,19 @@ namespace Torrimex.Obdatra.Applications.Sounder
                 // Numbers on every second tick need about Height * count / 2 pixels. If that
                 // exceeds the height less one number, a small display also drops the numbers next
                 // to the top and bottom ones.
-                if (sizeText.Height * currentUnitsPlusRangeDivisor / 2 > this.Height - sizeText.Height)
+                if (sizeText.Height * numberOfLongLines / 2 > this.Height - sizeText.Height)
                 {
                     if (isSmall)
                         isOverlap = true;
                 }
 
                 // draws numbers corresponding with range
-                for (double i = 1; i < currentUnitsPlusRangeDivisor; i++)
+                for (double i = 1; i < numberOfLongLines; i++)
                 {
                     // A small display labels only even ticks.
                     if (!isSmall || i % 2 == 0) // small display will have numbers at every second line
                     {
-                        if (!isSmall || !isOverlap || (i != 2 && i != currentUnitsPlusRangeDivisor - 2))
+                        if (!isSmall || !isOverlap || (i != 2 && i != numberOfLongLines - 2))
                         {// skip numbers that would overlap
                             // Labels show tick depth plus shift: tick 3 with step 2 and shift 10
                             // reads 16.

@@ -77,7 +77,7 @@ namespace Torrimex.Obdatra.Applications.Sounder
         /// Range bar longer horizontal time lines
         protected Color rangeLineLong = Color.Beige;
 
-        /// The colour to return from the getedColor method
+        /// The colour to return from the GetColor method
         protected Color returnColor;
 
         #endregion
